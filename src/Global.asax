@@ -1,0 +1,1 @@
+<%@ Application Inherits="MasterDetailGridTest.Global" Language="C#" %>
