@@ -94,7 +94,7 @@ namespace DevExpress.Web.ASPxGridView {
                     var args = new ASPxGridViewDetailRowButtonEventArgs { VisibleIndex = i };
                     DetailRowGetButtonVisibility?.Invoke(this, args);
                     writer.Write("<td>{0}</td>", args.ButtonState == GridViewDetailRowButtonState.Hidden ? "" :
-                        string.Format("<a href=\"javascript:__doPostBack('{0}','expand:{1}')\">{2}</a>", UniqueID, i, Expanded.Contains(i) ? "-" : "+"));
+                        string.Format("<a href=\"{0}\">{1}</a>", Page.ClientScript.GetPostBackClientHyperlink(this, "expand:" + i), Expanded.Contains(i) ? "-" : "+"));
                 }
                 foreach (object value in (object[])Rows[i])
                     writer.Write("<td>{0}</td>", HttpUtility.HtmlEncode(value));
@@ -118,7 +118,7 @@ namespace DevExpress.Web.ASPxGridView {
             return "{" + string.Join(",", dict.Keys.Cast<object>().Select(k => Json(k) + ":" + Json(dict[k]))) + "}";
         }
     }
-    // Mono's page compiler cannot build a template inside an inner property, so <Templates> is parsed as a child object.
+    // Mono's page compiler cannot build a template inside an inner property, so <Templates> and <ClientSideEvents> are parsed as child objects.
     public class GridViewBuilder : ControlBuilder {
         public override Type GetChildControlType(string tagName, IDictionary attribs) {
             return tagName == "Templates" ? typeof(GridViewTemplates) : tagName == "ClientSideEvents" ? typeof(GridViewClientSideEvents) : null;
