@@ -48,10 +48,10 @@ namespace MasterDetailGridTest {
             set { Session["Data"] = value; }
         }
         protected void Page_Load(object sender, EventArgs e) {
-            // The master grid is bound only on first load; on postbacks it reuses its own state
-            // instead of rebinding here.
+            // The master grid gets its data source on every request, postbacks included, and is
+            // bound on first load.
+            gvMaster.DataSource = Users;
             if (!IsPostBack) {
-                gvMaster.DataSource = Users;
                 gvMaster.DataBind();
             }
         }
